@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class StartMenu : MonoBehaviour {
+
+	/// <summary>
+	/// Empty placeholder with no behaviour.
+	/// </summary>
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}
