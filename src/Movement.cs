@@ -91,7 +91,7 @@ public class Movement : MonoBehaviour {
 					hasCollided = true;
 					UI._M.Restart ();
 				} else {
-					toMove.x = Mathf.Sign (toMove.y) * hit.distance;
+					toMove.x = Mathf.Sign (toMove.x) * hit.distance;
 					colliding = true;
 					hasCollided = true;
 					UI._M.Restart ();
