@@ -49,7 +49,7 @@ namespace UnityEngine {
 			}
 			all.ForEach (b => b.Send ("Update"));
 			foreach (Routine r in waiting) {
-				if (r.owner && routines.Contains (r) && Time.time >= r.until) Resume (r);
+				if (r.owner && Time.time >= r.until) Resume (r);
 			}
 			all.ForEach (b => b.Send ("LateUpdate"));
 			Sweep ();
