@@ -74,8 +74,8 @@ public class Movement : MonoBehaviour {
 		// Rays start at the collider's front bottom corner and fan upward.
 		Vector2 RaycastOrigin = new Vector2 (body.bounds.max.x, body.bounds.min.y);
 		float deltaY = body.size.y/2.2f * transform.localScale.y;
-		// Three rays spaced deltaY apart, offset so they sit roughly evenly across the lower half
-		// of the collider height.
+		// Three rays spaced deltaY apart, offset so they sit roughly evenly across the collider
+		// height.
 		float originY = (body.size.y/2 * transform.localScale.y - deltaY)/2;
 		for (int i = 0; i < 3; i++) {
 			// Ray length is this frame's horizontal step plus skin, so only obstacles reachable
